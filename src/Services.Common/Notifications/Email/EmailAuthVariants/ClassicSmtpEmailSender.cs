@@ -1,0 +1,30 @@
+using MailKit.Net.Smtp;
+using MailKit.Security;
+using Services.Common;
+
+namespace App.Authentication;
+
+class BasicSmtpSender : EmailMessageBuilderBase, ICredentialSink<EmailSettings>
+{
+    public async Task ProcessAsync(string subject, string body, EmailSettings settings)
+    {
+        var from = settings.SenderAddress;
+        var users = settings.Recipients;
+        using var smtpClient = new SmtpClient();
+        smtpClient.CheckCertificateRevocation = ServiceDebugParams.Instance.SslForCustomSmtpEnabled;
+        smtpClient.AuthenticationMechanisms.Remove("XOAUTH2");
+        await smtpClient.ConnectAsync(settings.Host, settings.Port, SecureSocketOptions.Auto);
+        if (!string.IsNullOrEmpty(settings.UserName) && !string.IsNullOrEmpty(settings.Password))
+        {
+            await smtpClient.AuthenticateAsync(settings.UserName, settings.Password);
+        }
+
+        foreach (var user in users!)
+        {
+            var msg = CreateMessage(subject, body, from!, user);
+            await smtpClient.SendAsync(msg);
+        }
+
+        await smtpClient.DisconnectAsync(true);
+    }
+}

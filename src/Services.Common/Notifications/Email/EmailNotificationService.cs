@@ -1,0 +1,72 @@
+using Services.Common.Notifications.Email;
+
+namespace App.Authentication;
+
+public class EmailNotificationService : ICredentialSink<EmailSettings>
+{
+    public virtual async Task ProcessAsync(string subject, string message, EmailSettings notificationSettings)
+    {
+        if (!AreSettingsValid(notificationSettings))
+        {
+            throw new InvalidEmailSettingsException("Email Settings are incorrect");
+        }
+
+        if (string.IsNullOrEmpty(subject) || string.IsNullOrEmpty(message))
+        {
+            throw new NotificationException($"Subject or Message of notification is incorrect. Subject - {subject}, Message - {message}");
+        }
+
+        EnsureSender(notificationSettings);
+        await _sender!.ProcessAsync(subject,message,notificationSettings);
+    }
+
+    private bool AreSettingsValid(EmailSettings settings)
+    {
+        var flag = !string.IsNullOrEmpty(settings.SenderAddress) && settings.Recipients.Any();
+        switch (settings.AuthorizationType)
+        {
+            case SmtpAuthorizationType.Google:
+            case SmtpAuthorizationType.Yandex:
+                flag &= !string.IsNullOrEmpty(settings.AccessToken);
+                break;
+            case SmtpAuthorizationType.Other:
+                flag = !string.IsNullOrEmpty(settings.Host) && !settings.Port.Equals(0);
+                break;
+            default:
+                return false;
+        }
+        return flag;
+    }
+
+    private void EnsureSender(EmailSettings settings)
+    {
+        var smtpAuthorizationType = settings.AuthorizationType;
+        if (_sender == null)
+        {
+            CreateSender(smtpAuthorizationType);
+            return;
+        }
+        if (_senderAuthorizationType == smtpAuthorizationType)
+        {
+            return;
+        }
+        CreateSender(smtpAuthorizationType);
+    }
+
+    private void CreateSender(
+        SmtpAuthorizationType requiredSmtpAuthType)
+    {
+        _senderAuthorizationType = requiredSmtpAuthType;
+        _sender = requiredSmtpAuthType switch
+        {
+            SmtpAuthorizationType.Google => new GoogleEmailSender(),
+            SmtpAuthorizationType.Yandex => new YandexEmailSender(),
+            SmtpAuthorizationType.Other => new BasicSmtpSender(),
+            _ => throw new ArgumentOutOfRangeException(nameof(requiredSmtpAuthType))
+        };
+    }
+
+    private ICredentialSink<EmailSettings>? _sender;
+
+    private SmtpAuthorizationType _senderAuthorizationType;
+}

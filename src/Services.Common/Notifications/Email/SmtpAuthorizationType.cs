@@ -1,0 +1,9 @@
+namespace Services.Common.Notifications.Email
+{
+    public enum SmtpAuthorizationType
+    {
+        Google,
+        Yandex,
+        Other
+    }
+}

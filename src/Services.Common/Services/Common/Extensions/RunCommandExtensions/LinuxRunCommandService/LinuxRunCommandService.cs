@@ -1,0 +1,54 @@
+using Microsoft.Extensions.Logging;
+using System.Diagnostics;
+using System.Text;
+
+namespace App.Authentication;
+
+public class ProcessRunner : IPasswordVerifier
+{
+    public bool TryVerify(string fileName, string args, int waitMilliseconds, out string output)
+    {
+        output = "";
+
+        try
+        {
+            using Process process = new Process();
+            process.StartInfo.FileName = fileName;
+            process.StartInfo.Arguments = args;
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.RedirectStandardOutput = true;
+            process.StartInfo.RedirectStandardInput = true;
+            process.StartInfo.RedirectStandardError = true;
+            process.EnableRaisingEvents = false;
+            process.StartInfo.StandardOutputEncoding = Encoding.UTF8;
+            process.StartInfo.CreateNoWindow = true;
+            process.Start();
+
+            bool executedWithoutTimeout = process.WaitForExit(waitMilliseconds);
+            if (!executedWithoutTimeout)
+            {
+                process.Kill();
+                process.WaitForExit(60000);
+            }
+            else
+            {
+                output = process.StandardOutput.ReadToEnd();
+                return true;
+            }
+
+            return false;
+        }
+        catch (Exception e)
+        {
+            _logger?.LogError(e, "Error starting service process (FFB1867A-CADF-4098-8F36-5E08C5372899)");
+            return false;
+        }
+    }
+
+    public ProcessRunner(ILogger<ProcessRunner> logger)
+    {
+        _logger = logger;
+    }
+
+    private readonly ILogger<ProcessRunner>? _logger;
+}

@@ -1,0 +1,3 @@
+namespace App.Authentication;
+
+public class NotificationException(string message) : Exception(message);

@@ -1,0 +1,56 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.Extensions.Options;
+using Microsoft.Extensions.Logging;
+using System.Text.Encodings.Web;
+using System.Text;
+using Microsoft.Extensions.Primitives;
+
+namespace App.Authentication
+{
+    public interface IBasicAuthenticator
+    {
+        Task<AuthenticateResult> AuthenticateCredentialsAsync(string username, string password, string schemeName);
+    }
+
+    public class BasicAuthenticationHandler : AuthenticationHandler<AuthenticationSchemeOptions>
+    {
+        private readonly IBasicAuthenticator _authenticator;
+
+        public BasicAuthenticationHandler(
+            IOptionsMonitor<AuthenticationSchemeOptions> options,
+            ILoggerFactory logger,
+            UrlEncoder encoder,
+            ISystemClock clock,
+            IBasicAuthenticator authenticator) : base(options, logger, encoder, clock)
+        {
+            _authenticator = authenticator;
+        }
+
+        protected override async Task<AuthenticateResult> HandleAuthenticateAsync()
+        {
+            Response.Headers.Add("WWW-Authenticate", "Basic");
+
+            if (!Request.Headers.ContainsKey("Authorization"))
+                return AuthenticateResult.Fail("Authorization header missing.");
+
+            StringValues authorizationHeader = Request.Headers["Authorization"];
+
+            string encodedUsernamePassword = authorizationHeader.ToString();
+            string username = "";
+            string password = "";
+
+            byte[] bytes = Convert.FromBase64String(encodedUsernamePassword.Replace("Basic ", string.Empty));
+            string[] data = Encoding.UTF8.GetString(bytes).Split(':', 2);
+
+            if (data.Length == 2)
+            {
+                username = data[0];
+                password = data[1];
+            }
+
+            return await _authenticator.AuthenticateCredentialsAsync(username, password, Scheme.Name);
+        }
+    }
+}
