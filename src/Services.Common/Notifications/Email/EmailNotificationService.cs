@@ -30,7 +30,7 @@ public class EmailNotificationService : ICredentialSink<EmailSettings>
                 flag &= !string.IsNullOrEmpty(settings.AccessToken);
                 break;
             case SmtpAuthorizationType.Other:
-                flag = !string.IsNullOrEmpty(settings.Host) && !settings.Port.Equals(0);
+                flag &= !string.IsNullOrEmpty(settings.Host) && !settings.Port.Equals(0);
                 break;
             default:
                 return false;

@@ -4,7 +4,7 @@ namespace App.Authentication;
 
 public class ServiceInstaller
 {
-    public void Run(string[] args)
+    public bool Run(string[] args)
     {
         ParseArguments(args);
         if (_install)
@@ -16,6 +16,8 @@ public class ServiceInstaller
         {
             Uninstall();
         }
+
+        return _install || _uninstall;
     }
 
     private void ParseArguments(string[] args)

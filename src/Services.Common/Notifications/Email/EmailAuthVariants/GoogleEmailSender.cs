@@ -1,0 +1,4 @@
+
+namespace App.Authentication;
+
+class GoogleEmailSender() : OAuthSmtpEmailSender("smtp.gmail.com", 587);

@@ -1,0 +1,32 @@
+using MailKit.Net.Smtp;
+using MailKit.Security;
+
+namespace App.Authentication;
+
+abstract class OAuthSmtpEmailSender : EmailMessageBuilderBase, ICredentialSink<EmailSettings>
+{
+    public async Task ProcessAsync(string subject, string body, EmailSettings settings)
+    {
+        using var smtpClient = new SmtpClient();
+        await smtpClient.ConnectAsync(settings.Host ?? _host, settings.Port == 0 ? _port : settings.Port, SecureSocketOptions.Auto);
+        await smtpClient.AuthenticateAsync(new SaslMechanismOAuth2(settings.SenderAddress!, settings.AccessToken!));
+
+        foreach (var user in settings.Recipients!)
+        {
+            var msg = CreateMessage(subject, body, settings.SenderAddress!, user);
+            await smtpClient.SendAsync(msg);
+        }
+
+        await smtpClient.DisconnectAsync(true);
+    }
+
+    protected OAuthSmtpEmailSender(string host, int port)
+    {
+        _host = host;
+        _port = port;
+    }
+
+    private readonly string _host;
+
+    private readonly int _port;
+}

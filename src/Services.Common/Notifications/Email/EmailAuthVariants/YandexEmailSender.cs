@@ -1,0 +1,4 @@
+
+namespace App.Authentication;
+
+class YandexEmailSender() : OAuthSmtpEmailSender("smtp.yandex.ru", 465);

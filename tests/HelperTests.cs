@@ -1,0 +1,47 @@
+using App.Authentication;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging.Abstractions;
+
+namespace Backend.Tests;
+
+public class HelperTests
+{
+    [Fact]
+    public void TryVerifyReturnsWhatTheCommandPrinted()
+    {
+        Assert.True(_runner.TryVerify("echo", "hello", 10000, out var output));
+        Assert.Equal("hello\n", output);
+    }
+
+    [Fact]
+    public void TryVerifyFailsWhenTheCommandOutlivesTheTimeOut()
+    {
+        Assert.False(_runner.TryVerify("sleep", "10", 200, out var output));
+        Assert.Equal("", output);
+    }
+
+    [Fact]
+    public void TryVerifyFailsWhenTheCommandDoesNotExist()
+    {
+        Assert.False(_runner.TryVerify("no-such-command-here", "", 10000, out _));
+    }
+
+    [Fact]
+    public void ComputeSha256HexGivesTheKnownDigest()
+    {
+        Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", HashHelper.ComputeSha256Hex("abc"));
+    }
+
+    [Fact]
+    public void RequireFieldReturnsTheManagerOrNamesTheMissingField()
+    {
+        var configuration = new ConfigurationManager();
+        configuration["Port"] = "5000";
+
+        Assert.Same(configuration, configuration.RequireField("Port"));
+        var exception = Assert.Throws<KeyNotFoundException>(() => configuration.RequireField("BasicAuthentication:UserName"));
+        Assert.Contains("\"BasicAuthentication:UserName\"", exception.Message);
+    }
+
+    private readonly ProcessRunner _runner = new(NullLogger<ProcessRunner>.Instance);
+}
