@@ -1,6 +1,7 @@
 using App.Authentication;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging.Abstractions;
+using Services.Common;
 
 namespace Backend.Tests;
 
@@ -41,6 +42,12 @@ public class HelperTests
         Assert.Same(configuration, configuration.RequireField("Port"));
         var exception = Assert.Throws<KeyNotFoundException>(() => configuration.RequireField("BasicAuthentication:UserName"));
         Assert.Contains("\"BasicAuthentication:UserName\"", exception.Message);
+    }
+
+    [Fact]
+    public void ServiceDebugParamsAreReadFromTheFileBesideTheProgram()
+    {
+        Assert.False(ServiceDebugParams.Instance.SslForCustomSmtpEnabled);
     }
 
     private readonly ProcessRunner _runner = new(NullLogger<ProcessRunner>.Instance);

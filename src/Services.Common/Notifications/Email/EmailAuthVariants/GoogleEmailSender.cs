@@ -1,4 +1,3 @@
-
 namespace App.Authentication;
 
 class GoogleEmailSender() : OAuthSmtpEmailSender("smtp.gmail.com", 587);

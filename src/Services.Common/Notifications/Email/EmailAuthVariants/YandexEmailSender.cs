@@ -1,4 +1,3 @@
-
 namespace App.Authentication;
 
 class YandexEmailSender() : OAuthSmtpEmailSender("smtp.yandex.ru", 465);
