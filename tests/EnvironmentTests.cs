@@ -49,6 +49,21 @@ public class EnvironmentTests : IDisposable
         Assert.Equal("Basic", response.Headers.WwwAuthenticate.Single().Scheme);
     }
 
+    [Theory]
+    [InlineData("Bearer abc", HttpStatusCode.Unauthorized)]
+    [InlineData("Basic not-base64!", HttpStatusCode.Unauthorized)]
+    [InlineData("basic YWRtaW46YWRtaW4=", HttpStatusCode.BadRequest)]
+    public async Task PostNotificationsReadsOnlyTheBasicScheme(string authorization, HttpStatusCode expected)
+    {
+        using var factory = new WebApplicationFactory<Program>();
+        var client = factory.CreateClient();
+        client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", authorization);
+
+        var response = await client.PostAsJsonAsync("/notifications", new { subject = "", message = "All files copied" });
+
+        Assert.Equal(expected, response.StatusCode);
+    }
+
     [Fact]
     public void ServiceInstallerRunsScToInstallAndUninstall()
     {

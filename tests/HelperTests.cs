@@ -12,6 +12,8 @@ public class HelperTests
     {
         Assert.True(_runner.TryVerify("echo", "hello", 10000, out var output));
         Assert.Equal("hello\n", output);
+        Assert.True(_runner.TryVerify("sh", "-c \"seq 20000 >&2; seq 20000\"", 10000, out output));
+        Assert.EndsWith("\n19999\n20000\n", output);
     }
 
     [Fact]

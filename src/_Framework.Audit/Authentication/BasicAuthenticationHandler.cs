@@ -41,8 +41,14 @@ namespace App.Authentication
             string username = "";
             string password = "";
 
-            byte[] bytes = Convert.FromBase64String(encodedUsernamePassword.Replace("Basic ", string.Empty));
-            string[] data = Encoding.UTF8.GetString(bytes).Split(':', 2);
+            if (!encodedUsernamePassword.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+                return AuthenticateResult.Fail("Authorization scheme is not Basic.");
+
+            byte[] bytes = new byte[encodedUsernamePassword.Length];
+            if (!Convert.TryFromBase64String(encodedUsernamePassword.Substring("Basic ".Length), bytes, out int length))
+                return AuthenticateResult.Fail("Authorization header is not valid base64.");
+
+            string[] data = Encoding.UTF8.GetString(bytes, 0, length).Split(':', 2);
 
             if (data.Length == 2)
             {

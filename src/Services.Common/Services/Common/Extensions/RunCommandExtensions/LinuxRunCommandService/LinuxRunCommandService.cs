@@ -23,6 +23,8 @@ public class ProcessRunner : IPasswordVerifier
             process.StartInfo.StandardOutputEncoding = Encoding.UTF8;
             process.StartInfo.CreateNoWindow = true;
             process.Start();
+            Task<string> outputTask = process.StandardOutput.ReadToEndAsync();
+            process.BeginErrorReadLine();
 
             bool executedWithoutTimeout = process.WaitForExit(waitMilliseconds);
             if (!executedWithoutTimeout)
@@ -32,7 +34,7 @@ public class ProcessRunner : IPasswordVerifier
             }
             else
             {
-                output = process.StandardOutput.ReadToEnd();
+                output = outputTask.Result;
                 return true;
             }
 
