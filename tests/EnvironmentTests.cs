@@ -1,8 +1,6 @@
 using System.Globalization;
 using System.Net;
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
-using System.Text;
 using App.Authentication;
 using Microsoft.AspNetCore.Mvc.Testing;
 
@@ -27,7 +25,7 @@ public class EnvironmentTests : IDisposable
         using var smtp = new SmtpStub();
         using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder => builder.UseSetting("Email:Port", smtp.Port.ToString()));
 
-        var response = await Post(factory, "admin:admin", "Backup done");
+        var response = await Post(factory, "Basic YWRtaW46YWRtaW4=", "Backup done");
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         var messages = smtp.StopAndReadMessages();
@@ -35,33 +33,22 @@ public class EnvironmentTests : IDisposable
         Assert.Contains(messages, message => message.StartsWith("from backend@example.com to second@example.com ") && message.Contains("Subject: Backup done"));
     }
 
+    // YWRtaW46YWRtaW4= is admin:admin in base64, YWRtaW46d3Jvbmc= is admin:wrong.
     [Theory]
     [InlineData(null, "Backup done", HttpStatusCode.Unauthorized)]
-    [InlineData("admin:wrong", "Backup done", HttpStatusCode.Unauthorized)]
-    [InlineData("admin:admin", "", HttpStatusCode.BadRequest)]
-    public async Task PostNotificationsRefusesBadRequests(string? credentials, string subject, HttpStatusCode expected)
+    [InlineData("Basic YWRtaW46d3Jvbmc=", "Backup done", HttpStatusCode.Unauthorized)]
+    [InlineData("Bearer abc", "Backup done", HttpStatusCode.Unauthorized)]
+    [InlineData("Basic not-base64!", "Backup done", HttpStatusCode.Unauthorized)]
+    [InlineData("Basic YWRtaW46YWRtaW4=", "", HttpStatusCode.BadRequest)]
+    [InlineData("basic YWRtaW46YWRtaW4=", "", HttpStatusCode.BadRequest)]
+    public async Task PostNotificationsRefusesBadRequests(string? authorization, string subject, HttpStatusCode expected)
     {
         using var factory = new WebApplicationFactory<Program>();
 
-        var response = await Post(factory, credentials, subject);
+        var response = await Post(factory, authorization, subject);
 
         Assert.Equal(expected, response.StatusCode);
         Assert.Equal("Basic", response.Headers.WwwAuthenticate.Single().Scheme);
-    }
-
-    [Theory]
-    [InlineData("Bearer abc", HttpStatusCode.Unauthorized)]
-    [InlineData("Basic not-base64!", HttpStatusCode.Unauthorized)]
-    [InlineData("basic YWRtaW46YWRtaW4=", HttpStatusCode.BadRequest)]
-    public async Task PostNotificationsReadsOnlyTheBasicScheme(string authorization, HttpStatusCode expected)
-    {
-        using var factory = new WebApplicationFactory<Program>();
-        var client = factory.CreateClient();
-        client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", authorization);
-
-        var response = await client.PostAsJsonAsync("/notifications", new { subject = "", message = "All files copied" });
-
-        Assert.Equal(expected, response.StatusCode);
     }
 
     [Fact]
@@ -106,12 +93,12 @@ public class EnvironmentTests : IDisposable
         File.Delete(_stubsLog);
     }
 
-    private static async Task<HttpResponseMessage> Post(WebApplicationFactory<Program> factory, string? credentials, string subject)
+    private static async Task<HttpResponseMessage> Post(WebApplicationFactory<Program> factory, string? authorization, string subject)
     {
         var client = factory.CreateClient();
-        if (credentials != null)
+        if (authorization != null)
         {
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials)));
+            client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", authorization);
         }
 
         return await client.PostAsJsonAsync("/notifications", new { subject, message = "All files copied" });
