@@ -17,14 +17,14 @@ builder.Services.AddAuthentication("BasicAuthentication")
     .AddScheme<AuthenticationSchemeOptions, BasicAuthenticationHandler>("BasicAuthentication", null);
 builder.Services.AddAuthorization(options => options.AddPolicy("BasicAuthentication", policy => policy.RequireAuthenticatedUser()));
 builder.Services.AddSingleton<IBasicAuthenticator, BasicAuthenticator>();
-builder.Services.AddScoped<ICredentialSink<EmailSettings>, EmailNotificationService>();
+builder.Services.AddScoped<INotificationSender<EmailSettings>, EmailNotificationService>();
 
 var app = builder.Build();
-app.MapPost("/notifications", [BasicAuthorize] async (Notification notification, ICredentialSink<EmailSettings> sink, IConfiguration configuration) =>
+app.MapPost("/notifications", [BasicAuthorize] async (Notification notification, INotificationSender<EmailSettings> sender, IConfiguration configuration) =>
 {
     try
     {
-        await sink.ProcessAsync(notification.Subject, notification.Message, configuration.GetSection("Email").Get<EmailSettings>()!);
+        await sender.SendAsync(notification.Subject, notification.Message, configuration.GetSection("Email").Get<EmailSettings>()!);
         return Results.Ok();
     }
     catch (NotificationException e)

@@ -9,13 +9,13 @@ public class EmailNotificationServiceTests
     [InlineData(SmtpAuthorizationType.Other, "user")]
     [InlineData(SmtpAuthorizationType.Google, "backend@example.com")]
     [InlineData(SmtpAuthorizationType.Yandex, "backend@example.com")]
-    public async Task ProcessAsyncSendsTheMessageToEveryRecipientAsTheAuthenticatedUser(SmtpAuthorizationType type, string expectedUser)
+    public async Task SendAsyncSendsTheMessageToEveryRecipientAsTheAuthenticatedUser(SmtpAuthorizationType type, string expectedUser)
     {
         using var smtp = new SmtpStub();
         var settings = ValidSettings(type);
         settings.Port = smtp.Port;
 
-        await new EmailNotificationService().ProcessAsync("Disk almost full", "Only 3% left on C:", settings);
+        await new EmailNotificationService().SendAsync("Disk almost full", "Only 3% left on C:", settings);
 
         var messages = smtp.StopAndReadMessages();
         Assert.Equal(2, messages.Length);
@@ -29,7 +29,7 @@ public class EmailNotificationServiceTests
     }
 
     [Fact]
-    public async Task ProcessAsyncRefusesIncompleteSettings()
+    public async Task SendAsyncRefusesIncompleteSettings()
     {
         var withoutSender = ValidSettings(SmtpAuthorizationType.Other);
         withoutSender.SenderAddress = "";
@@ -40,16 +40,16 @@ public class EmailNotificationServiceTests
 
         foreach (var settings in new[] { withoutSender, withoutPort, withoutToken })
         {
-            await Assert.ThrowsAsync<InvalidEmailSettingsException>(() => new EmailNotificationService().ProcessAsync("Subject", "Message", settings));
+            await Assert.ThrowsAsync<InvalidEmailSettingsException>(() => new EmailNotificationService().SendAsync("Subject", "Message", settings));
         }
     }
 
     [Theory]
     [InlineData("", "Message")]
     [InlineData("Subject", "")]
-    public async Task ProcessAsyncRefusesAnEmptySubjectOrMessage(string subject, string message)
+    public async Task SendAsyncRefusesAnEmptySubjectOrMessage(string subject, string message)
     {
-        await Assert.ThrowsAsync<NotificationException>(() => new EmailNotificationService().ProcessAsync(subject, message, ValidSettings(SmtpAuthorizationType.Other)));
+        await Assert.ThrowsAsync<NotificationException>(() => new EmailNotificationService().SendAsync(subject, message, ValidSettings(SmtpAuthorizationType.Other)));
     }
 
     private static EmailSettings ValidSettings(SmtpAuthorizationType type) => new()

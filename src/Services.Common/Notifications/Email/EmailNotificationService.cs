@@ -2,9 +2,9 @@ using Services.Common.Notifications.Email;
 
 namespace App.Authentication;
 
-public class EmailNotificationService : ICredentialSink<EmailSettings>
+public class EmailNotificationService : INotificationSender<EmailSettings>
 {
-    public virtual async Task ProcessAsync(string subject, string message, EmailSettings notificationSettings)
+    public virtual async Task SendAsync(string subject, string message, EmailSettings notificationSettings)
     {
         if (!AreSettingsValid(notificationSettings))
         {
@@ -17,7 +17,7 @@ public class EmailNotificationService : ICredentialSink<EmailSettings>
         }
 
         EnsureSender(notificationSettings);
-        await _sender!.ProcessAsync(subject,message,notificationSettings);
+        await _sender!.SendAsync(subject, message, notificationSettings);
     }
 
     private bool AreSettingsValid(EmailSettings settings)
@@ -66,7 +66,7 @@ public class EmailNotificationService : ICredentialSink<EmailSettings>
         };
     }
 
-    private ICredentialSink<EmailSettings>? _sender;
+    private INotificationSender<EmailSettings>? _sender;
 
     private SmtpAuthorizationType _senderAuthorizationType;
 }

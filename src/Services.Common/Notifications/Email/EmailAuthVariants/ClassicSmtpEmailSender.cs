@@ -4,9 +4,9 @@ using Services.Common;
 
 namespace App.Authentication;
 
-class BasicSmtpSender : EmailMessageBuilderBase, ICredentialSink<EmailSettings>
+class BasicSmtpSender : EmailMessageBuilderBase, INotificationSender<EmailSettings>
 {
-    public async Task ProcessAsync(string subject, string body, EmailSettings settings)
+    public async Task SendAsync(string subject, string body, EmailSettings settings)
     {
         var from = settings.SenderAddress;
         var users = settings.Recipients;

@@ -3,9 +3,9 @@ using MailKit.Security;
 
 namespace App.Authentication;
 
-abstract class OAuthSmtpEmailSender : EmailMessageBuilderBase, ICredentialSink<EmailSettings>
+abstract class OAuthSmtpEmailSender : EmailMessageBuilderBase, INotificationSender<EmailSettings>
 {
-    public async Task ProcessAsync(string subject, string body, EmailSettings settings)
+    public async Task SendAsync(string subject, string body, EmailSettings settings)
     {
         using var smtpClient = new SmtpClient();
         await smtpClient.ConnectAsync(settings.Host ?? _host, settings.Port == 0 ? _port : settings.Port, SecureSocketOptions.Auto);
