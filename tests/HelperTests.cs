@@ -8,25 +8,25 @@ namespace Backend.Tests;
 public class HelperTests
 {
     [Fact]
-    public void TryVerifyReturnsWhatTheCommandPrinted()
+    public void TryRunReturnsWhatTheCommandPrinted()
     {
-        Assert.True(_runner.TryVerify("echo", "hello", 10000, out var output));
+        Assert.True(_runner.TryRun("echo", "hello", 10000, out var output));
         Assert.Equal("hello\n", output);
-        Assert.True(_runner.TryVerify("sh", "-c \"seq 20000 >&2; seq 20000\"", 10000, out output));
+        Assert.True(_runner.TryRun("sh", "-c \"seq 20000 >&2; seq 20000\"", 10000, out output));
         Assert.EndsWith("\n19999\n20000\n", output);
     }
 
     [Fact]
-    public void TryVerifyFailsWhenTheCommandOutlivesTheTimeOut()
+    public void TryRunFailsWhenTheCommandOutlivesTheTimeOut()
     {
-        Assert.False(_runner.TryVerify("sleep", "10", 200, out var output));
+        Assert.False(_runner.TryRun("sleep", "10", 200, out var output));
         Assert.Equal("", output);
     }
 
     [Fact]
-    public void TryVerifyFailsWhenTheCommandDoesNotExist()
+    public void TryRunFailsWhenTheCommandDoesNotExist()
     {
-        Assert.False(_runner.TryVerify("no-such-command-here", "", 10000, out _));
+        Assert.False(_runner.TryRun("no-such-command-here", "", 10000, out _));
     }
 
     [Fact]

@@ -4,9 +4,9 @@ using System.Text;
 
 namespace App.Authentication;
 
-public class ProcessRunner : IPasswordVerifier
+public class ProcessRunner : ICommandRunner
 {
-    public bool TryVerify(string fileName, string args, int waitMilliseconds, out string output)
+    public bool TryRun(string fileName, string arguments, int timeoutMilliseconds, out string output)
     {
         output = "";
 
@@ -14,7 +14,7 @@ public class ProcessRunner : IPasswordVerifier
         {
             using Process process = new Process();
             process.StartInfo.FileName = fileName;
-            process.StartInfo.Arguments = args;
+            process.StartInfo.Arguments = arguments;
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.RedirectStandardOutput = true;
             process.StartInfo.RedirectStandardInput = true;
@@ -26,7 +26,7 @@ public class ProcessRunner : IPasswordVerifier
             Task<string> outputTask = process.StandardOutput.ReadToEndAsync();
             process.BeginErrorReadLine();
 
-            bool executedWithoutTimeout = process.WaitForExit(waitMilliseconds);
+            bool executedWithoutTimeout = process.WaitForExit(timeoutMilliseconds);
             if (!executedWithoutTimeout)
             {
                 process.Kill();

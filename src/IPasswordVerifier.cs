@@ -1,7 +1,0 @@
-namespace App.Authentication
-{
-    public interface IPasswordVerifier
-    {
-        bool TryVerify(string cmd, string arguments, int time_out_ms, out string result);
-    }
-}
