@@ -22,20 +22,20 @@ public class EmailNotificationService : INotificationSender<EmailSettings>
 
     private bool AreSettingsValid(EmailSettings settings)
     {
-        var flag = !string.IsNullOrEmpty(settings.SenderAddress) && settings.Recipients.Any();
+        var isValid = !string.IsNullOrEmpty(settings.SenderAddress) && settings.Recipients.Any();
         switch (settings.AuthorizationType)
         {
             case SmtpAuthorizationType.Google:
             case SmtpAuthorizationType.Yandex:
-                flag &= !string.IsNullOrEmpty(settings.AccessToken);
+                isValid &= !string.IsNullOrEmpty(settings.AccessToken);
                 break;
             case SmtpAuthorizationType.Other:
-                flag &= !string.IsNullOrEmpty(settings.Host) && !settings.Port.Equals(0);
+                isValid &= !string.IsNullOrEmpty(settings.Host) && settings.Port != 0;
                 break;
             default:
                 return false;
         }
-        return flag;
+        return isValid;
     }
 
     private void EnsureSender(EmailSettings settings)

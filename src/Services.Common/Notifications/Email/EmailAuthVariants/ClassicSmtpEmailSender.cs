@@ -8,8 +8,6 @@ class BasicSmtpSender : EmailMessageBuilderBase, INotificationSender<EmailSettin
 {
     public async Task SendAsync(string subject, string body, EmailSettings settings)
     {
-        var from = settings.SenderAddress;
-        var users = settings.Recipients;
         using var smtpClient = new SmtpClient();
         smtpClient.CheckCertificateRevocation = ServiceDebugParams.Instance.SslForCustomSmtpEnabled;
         smtpClient.AuthenticationMechanisms.Remove("XOAUTH2");
@@ -19,10 +17,9 @@ class BasicSmtpSender : EmailMessageBuilderBase, INotificationSender<EmailSettin
             await smtpClient.AuthenticateAsync(settings.UserName, settings.Password);
         }
 
-        foreach (var user in users!)
+        foreach (var recipient in settings.Recipients!)
         {
-            var msg = CreateMessage(subject, body, from!, user);
-            await smtpClient.SendAsync(msg);
+            await smtpClient.SendAsync(CreateMessage(subject, body, settings.SenderAddress!, recipient));
         }
 
         await smtpClient.DisconnectAsync(true);

@@ -11,10 +11,9 @@ abstract class OAuthSmtpEmailSender : EmailMessageBuilderBase, INotificationSend
         await smtpClient.ConnectAsync(settings.Host ?? _host, settings.Port == 0 ? _port : settings.Port, SecureSocketOptions.Auto);
         await smtpClient.AuthenticateAsync(new SaslMechanismOAuth2(settings.SenderAddress!, settings.AccessToken!));
 
-        foreach (var user in settings.Recipients!)
+        foreach (var recipient in settings.Recipients!)
         {
-            var msg = CreateMessage(subject, body, settings.SenderAddress!, user);
-            await smtpClient.SendAsync(msg);
+            await smtpClient.SendAsync(CreateMessage(subject, body, settings.SenderAddress!, recipient));
         }
 
         await smtpClient.DisconnectAsync(true);
