@@ -5,7 +5,6 @@ using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Logging;
 using System.Text.Encodings.Web;
 using System.Text;
-using Microsoft.Extensions.Primitives;
 
 namespace App.Authentication
 {
@@ -35,17 +34,15 @@ namespace App.Authentication
             if (!Request.Headers.ContainsKey("Authorization"))
                 return AuthenticateResult.Fail("Authorization header missing.");
 
-            StringValues authorizationHeader = Request.Headers["Authorization"];
-
-            string encodedUsernamePassword = authorizationHeader.ToString();
+            string authorizationHeader = Request.Headers["Authorization"].ToString();
             string username = "";
             string password = "";
 
-            if (!encodedUsernamePassword.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+            if (!authorizationHeader.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
                 return AuthenticateResult.Fail("Authorization scheme is not Basic.");
 
-            byte[] bytes = new byte[encodedUsernamePassword.Length];
-            if (!Convert.TryFromBase64String(encodedUsernamePassword.Substring("Basic ".Length), bytes, out int length))
+            byte[] bytes = new byte[authorizationHeader.Length];
+            if (!Convert.TryFromBase64String(authorizationHeader.Substring("Basic ".Length), bytes, out int length))
                 return AuthenticateResult.Fail("Authorization header is not valid base64.");
 
             string[] data = Encoding.UTF8.GetString(bytes, 0, length).Split(':', 2);

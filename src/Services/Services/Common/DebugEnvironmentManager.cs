@@ -12,8 +12,7 @@ public static class LogDirectoryHelper
         {
             programDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         }
-        var currentDateRaw = DateTime.Now;
-        var currentDate = currentDateRaw.ToString("yyyy-MM-dd#HH_mm_ss");
+        var currentDate = DateTime.Now.ToString("yyyy-MM-dd#HH_mm_ss");
         var debugLogsPath = Path.Combine(programDataPath, prefix, logsDirName, currentDate);
 
         Environment.SetEnvironmentVariable("LogsDir", debugLogsPath);

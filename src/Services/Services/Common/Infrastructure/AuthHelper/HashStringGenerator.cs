@@ -11,10 +11,8 @@ public static class HashHelper
 
         StringBuilder builder = new StringBuilder();
         using SHA256 sha256 = SHA256.Create();
-        { 
-            foreach (var chunk in sha256.ComputeHash(bytes))
-                builder.Append(chunk.ToString("x2"));
-        }
+        foreach (var hashByte in sha256.ComputeHash(bytes))
+            builder.Append(hashByte.ToString("x2"));
 
         return builder.ToString();
     }
